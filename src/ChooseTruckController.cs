@@ -204,17 +204,28 @@ public class ChooseTruckController : MonoBehaviour
 	}
 
 
-	void OnStateSet()
+	void CheckTruckPacks()
 	{
 		truckPacks[0] = PlayerPrefs.GetInt("Abased", 0) == truckPackCode[0];
 		truckPacks[1] = PlayerPrefs.GetInt("Transmit", 0) == truckPackCode[1];
 		truckPacks[2] = PlayerPrefs.GetInt("Warbly", 0) == truckPackCode[2];
 
+		UnlockTruckPacks(truckPacks[0], truckPacks[1], truckPacks[2]);
+	}
+
+	public bool IsTruckUnlocked(int truck)
+	{
+		CheckTruckPacks();
+		return unlockedTrucks.ContainsValue(truck);
+	}
+
+	void OnStateSet()
+	{
 		truckPack1.position = leftPos.position;
 		truckPack2.position = leftPos.position;
 		truckPack3.position = leftPos.position;
 
-		UnlockTruckPacks(truckPacks[0], truckPacks[1], truckPacks[2]);
+		CheckTruckPacks();
 
 
 		// choose currently selected truck

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DriveTrain : MonoBehaviour
+{
+	public Axel theAxel;
+}
