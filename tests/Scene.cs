@@ -45,6 +45,25 @@ public abstract class Scene
 		}
 	}
 
+	// A truck on the truck layer, with its sounds.
+	protected static CarSounds Truck()
+	{
+		CarSounds truck = Add<CarSounds>("Truck");
+		truck.gameObject.layer = 8;
+		truck.gameObject.AddComponent<Rigidbody>();
+		truck.gameObject.AddComponent<Collider>();
+		truck.engineSounds = new[] { new AudioClip("engine", 2) };
+		truck.suspensionSounds = new[] { new AudioClip("suspension0", 0.5f), new AudioClip("suspension1", 0.5f) };
+		truck.crashSounds = new[] { new AudioClip("crash", 0.5f) };
+		return truck;
+	}
+
+	// The truck's one-shot sound now playing, if any.
+	protected static AudioSource OneShot(CarSounds truck)
+	{
+		return truck.transform.Find("1sAudio").GetComponent<AudioSource>();
+	}
+
 	static FieldInfo[] Screens()
 	{
 		return typeof(MainMenuController).GetFields().Where(f => f.FieldType == typeof(Transform)).ToArray();
