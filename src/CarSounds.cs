@@ -66,6 +66,11 @@ public class CarSounds : MonoBehaviour
 			return;
 		}		
 		lastTimeCalled = Time.timeSinceLevelLoad;
+
+		if (onImpact != null)
+		{
+			onImpact(vol);
+		}
 	}
 
 	public static void PlayCrash()

@@ -15,6 +15,7 @@ public class OptionsAndChooserTests : Scene
 		Run(1.1f);
 		options.SendMessage("ToggleSounds");
 		Assert.False(GameOptions.sounds);
+		CarSounds.PlayImpact(1f);
 		CarSounds.PlayCrash();
 		Engine.Frame(0.02f);
 		Assert.Equal(0f, truck.audio.volume);
