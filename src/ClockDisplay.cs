@@ -29,7 +29,7 @@ public class ClockDisplay : MonoBehaviour
 		timerWholeSeconds = (int)timer;
     	timerMinutes = timerWholeSeconds / 60;
     	hundredths = ((int)(timer * 100)) % 10;
-   		tenths = ((int)(timer * 10)) % 10;
+   		tenths = ((int)(timer * 100) / 10) % 10;
        	seconds1 = timerWholeSeconds % 10;
         seconds10 = (timerWholeSeconds % 60) / 10;
         mins1 = timerMinutes % 10;

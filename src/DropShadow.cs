@@ -10,6 +10,12 @@ public class DropShadow : MonoBehaviour
 	bool fading;
 	float alpha;
 
+	// a text that shows when the scene loads fades from the alpha it loads with
+	void Awake()
+	{
+		alpha = text.renderer.material.GetColor("_Color").a;
+	}
+
 	void SetText(string s)
 	{
 		text.text = s;

@@ -72,7 +72,8 @@ public class HudTests : Scene
 		ds.shadow = Text("Shadow", ds.transform);
 		Announcement announcer = Add<Announcement>("Announcer");
 		announcer.dsText = ds;
-		Engine.Frame(0.02f);
+		Run(1);
+		Assert.Equal(new[] { 0f, 0f }, Alphas(ds));
 		announcer.Announce("LAP 2");
 		Run(4);
 		Assert.Equal(new[] { "LAP 2", "LAP 2" }, new[] { ds.text.text, ds.shadow.text });
@@ -92,6 +93,8 @@ public class HudTests : Scene
 		Assert.Equal("0 1 Colon 2 3 Dot 2 5", string.Join(" ", clock.ps.Select(p => p.animationPlaying)));
 		clock.SetTime(754.5f);
 		Assert.Equal("1 2 Colon 3 4 Dot 5 0", string.Join(" ", clock.ps.Select(p => p.animationPlaying)));
+		clock.SetTime(2.1f);
+		Assert.Equal("0 0 Colon 0 2 Dot 0 9", string.Join(" ", clock.ps.Select(p => p.animationPlaying)));
 		clock.HideTime();
 		Assert.False(clock.renderer.enabled);
 		clock.ShowTime();
