@@ -1,6 +1,6 @@
 // Stand-in for the StoreKit plug-in (billing, not rebuilt): it keeps what was asked for and answers
 // on the next frame, unpaid (purchaseCancelled). Only a test's own call of AnswerPaidInTest makes it
-// answer paid (purchaseSuccessful with the product id).
+// answer paid (purchaseSuccessful with the product id); that call is internal, so only the tests can reach it.
 using System;
 using UnityEngine;
 
@@ -31,7 +31,7 @@ public static class StoreKitBinding
 	public static string productAsked;
 	public static int quantityAsked;
 
-	public static void AnswerPaidInTest() { answerPaid = true; }
+	internal static void AnswerPaidInTest() { answerPaid = true; }
 
 	internal static void Reset()
 	{
