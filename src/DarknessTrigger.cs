@@ -25,7 +25,7 @@ public class DarknessTrigger : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if (other.gameObject.layer == 8)	// truck layer 
+		if (enabled && other.gameObject.layer == 8)	// truck layer 
 		{
 			if (!bRunning)
 			{
