@@ -131,9 +131,9 @@ public class MainMenuController : MonoBehaviour
 		states[STATE_HOWTOPLAY] = tStateHowToPlay;
 		states[STATE_HIGHSCORES] = tStateHighScores;
 		states[STATE_LOC1SCORES] = tStateLoc1Scores;
-		states[9] = tStateLoc2Scores;
+		states[STATE_LOC2SCORES] = tStateLoc2Scores;
 		
-		states[7] = tStateLocSelect;
+		states[STATE_LOCATIONSELECT] = tStateLocSelect;
 		states[STATE_LOADING] = tStateLoading;
 		states[STATE_FINALSCORE] = tStateFinalScore;
 		states[STATE_GETREADY] = tStateGetReady;
