@@ -68,9 +68,9 @@ public class MainMenuController : MonoBehaviour
 	
 	/// <summary>
 	/// Static and shared between staticReportScore and the instance callbacks. reportScoreFinished
-	/// and reportScoreFailed both set it back to STATE_NONE.
+	/// and reportScoreFailed both set it back to STATE_READY.
 	/// </summary>
-	static int submitState = STATE_NONE;
+	static int submitState = STATE_READY;
 	
 	public Transform tStateMain;
 	public Transform tStateEventSelect;
@@ -1091,12 +1091,12 @@ public class MainMenuController : MonoBehaviour
 	
 	void reportScoreFinished()
 	{
-		submitState = STATE_NONE;
+		submitState = STATE_READY;
 	}
 	
 	void reportScoreFailed( string error )
 	{
-		submitState = STATE_NONE;
+		submitState = STATE_READY;
 	}
 	
 	void achievementMetadataLoaded( List<GameCenterAchievementMetadata> achievementMetadata )
