@@ -28,7 +28,7 @@ public class MainMenuController : MonoBehaviour
 	const int PLAYMODE_PRACTICE = 0;
 	const int PLAYMODE_PLAY = 1;
 	
-	static bool enableAntiAliasingOnce = false;
+	static bool qualityLevelSet = false;
 	
 	/// <summary>
 	/// Order here is the order of submission in TryToSubmitAll. Each entry doubles as the
@@ -206,8 +206,8 @@ public class MainMenuController : MonoBehaviour
 	{
 		// The flag is static, so the quality level is set once per app run, not each time this
 		// scene loads.
-		if(!enableAntiAliasingOnce) {
-			enableAntiAliasingOnce = true;
+		if(!qualityLevelSet) {
+			qualityLevelSet = true;
 			
 			QualitySettings.currentLevel = QualityLevel.Simple;
 		}
