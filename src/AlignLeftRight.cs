@@ -13,7 +13,7 @@ public class AlignLeftRight : MonoBehaviour
 		float sz = c.orthographicSize;
 		Vector3 loc = transform.localPosition;
 		float dir = (loc.x < 0) ? -1 : 1;
-		loc.x = dir * sz * ((float)Screen.width / (float)Screen.height);
+		loc.x = dir * sz * ((float)Screen.width / Screen.height);
 		transform.localPosition = loc;
 	}
 }
